@@ -45,8 +45,8 @@ static int same(const char *s, size_t n, const char *name)
     return name && strlen(name) == n && strncasecmp(s, name, n) == 0;
 }
 
-/* Walks the lines of buf; for each one tells whether it heads the section (1 = our section,
- * 0 = another one, -1 = not a header) and, inside our section, where the value of key starts. */
+/* Tells whether the line [ls, le) heads a section (1 = our section, 0 = another one, -1 = not a
+ * header) and, where it sets key, where its value starts. */
 static int line_kind(const char *ls, const char *le, const char *section, const char *key,
                      const char **value, size_t *vn)
 {

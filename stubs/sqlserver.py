@@ -22,6 +22,7 @@ TOKEN = re.compile(r"\s+|--[^\n]*|/\*.*?\*/|(N?'(?:[^']|'')*'|\[[^\]]*\]|@\w+|\d
 STARTS = {"select", "insert", "update", "delete", "declare", "set", "if", "else", "begin", "end", "create", "drop"}
 # T-SQL functions that SQLite names otherwise or lacks; the others are registered under their own names
 RENAMED = {"scope_identity": "last_insert_rowid", "right": "tsql_right", "convert": "tsql_convert"}
+COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])  # SQL_Latin1_General_CP1_CI_AS
 SYS_OBJECTS = "(SELECT rowid AS object_id, name, 'U' AS type FROM sqlite_master WHERE type = 'table')"
 
 
@@ -44,16 +45,15 @@ def clause(toks, i, out):
 
 def statement(toks, i):
     """Parses the statement at toks[i]: a token list, ('block', [...]) or ('if', cond, then, else)."""
-    while toks[i] == ";":
-        i += 1
     low = toks[i].lower()
     if low == "begin":
         body, i = [], i + 1
         while toks[i].lower() != "end":
+            if toks[i] == ";":
+                i += 1
+                continue
             node, i = statement(toks, i)
             body.append(node)
-            while i < len(toks) and toks[i] == ";":
-                i += 1
         return ("block", body), i + 1
     if low == "if":
         cond, i = clause(toks, i + 1, [])
@@ -82,18 +82,12 @@ def split(words, sep=","):
 class Batch:
     """Runs one T-SQL batch on a SQLite connection; its variables live as long as the batch."""
 
-    def __init__(self, db, params):
-        self.db, self.vars, self.types, self.results = db, dict(params), {}, []
+    def __init__(self, db):
+        self.db, self.vars, self.types, self.results = db, {}, {}, []
 
-    def run(self, sql):
-        toks = [t for t in TOKEN.findall(sql) if t]
-        i = 0
-        while i < len(toks):
-            if toks[i] == ";":
-                i += 1
-                continue
-            node, i = statement(toks, i)
-            self.execute(node)
+    def run(self, sql, params):
+        self.vars.update(params)
+        self.execute(statement(["BEGIN"] + [t for t in TOKEN.findall(sql) if t] + ["END"], 0)[0])
 
     def execute(self, node):
         if node[0] == "block":
@@ -122,7 +116,7 @@ class Batch:
         elif low[0] == "set" and words[1].startswith("@"):
             self.assign(words[1], self.query(["SELECT"] + words[3:]).fetchone()[0])
         elif low[0] == "select" and words[1].startswith("@") and words[2] == "=":
-            end = low.index("from") if "from" in low else len(words)
+            end = 1 + len(split(low[1:], "from")[0])
             items = split(words[1:end])
             cur = self.query(["SELECT"] + sum(([","] + item[2:] for item in items), [])[1:] + words[end:])
             for row in cur.fetchall():
@@ -140,7 +134,7 @@ class Batch:
         while i < len(words):
             w, low = words[i], words[i].lower()
             after = words[i + 1] if i + 1 < len(words) else ""
-            if re.match(r"n'", low):
+            if low.startswith("n'"):
                 w = w[1:]
             elif low.startswith("@"):
                 w = low
@@ -228,9 +222,6 @@ def error(message):
     return struct.pack("<BH", 0xAA, len(body)) + body + done(0x02, more=False)
 
 
-COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])
-
-
 def rpc(payload):
     """The statement and the named parameters of an sp_executesql request."""
     pos = 2
@@ -247,18 +238,9 @@ def rpc(payload):
             value = int.from_bytes(payload[pos + 3:pos + 3 + size], "little", signed=True) if size else None
             pos += 3 + size
         elif kind == 0xE7:
-            pos += 8
-            if struct.unpack_from("<H", payload, pos - 7)[0] == 0xFFFF:  # nvarchar(max): chunks of PLP
-                chunks, pos = b"", pos + 8
-                while struct.unpack_from("<I", payload, pos)[0]:
-                    size = struct.unpack_from("<I", payload, pos)[0]
-                    chunks += payload[pos + 4:pos + 4 + size]
-                    pos += 4 + size
-                value, pos = chunks.decode("utf-16-le"), pos + 4
-            else:
-                size = struct.unpack_from("<H", payload, pos)[0]
-                value = None if size == 0xFFFF else payload[pos + 2:pos + 2 + size].decode("utf-16-le")
-                pos += 2 + (0 if size == 0xFFFF else size)
+            size = struct.unpack_from("<H", payload, pos + 8)[0]
+            value = None if size == 0xFFFF else payload[pos + 10:pos + 10 + size].decode("utf-16-le")
+            pos += 10 + (0 if size == 0xFFFF else size)
         else:
             raise ValueError("parameter type 0x%02X is not handled" % kind)
         values.append((name, value))
@@ -305,12 +287,10 @@ class Handler(socketserver.BaseRequestHandler):
                 self.send(struct.pack("<BH", 0xAD, len(ack)) + ack + struct.pack("<BH", 0xE3, len(env)) + env
                           + done(0, more=False))
             elif kind in (0x01, 0x03):
-                body = payload[struct.unpack_from("<I", payload)[0]:]
-                sql, params = (body.decode("utf-16-le"), {}) if kind == 0x01 else rpc(body)
-                batch = Batch(db, params)
+                batch, failure = Batch(db), None
                 try:
-                    batch.run(sql)
-                    failure = None
+                    body = payload[struct.unpack_from("<I", payload)[0]:]
+                    batch.run(*((body.decode("utf-16-le"), {}) if kind == 0x01 else rpc(body)))
                 except (sqlite3.Error, ValueError, IndexError) as e:
                     failure = str(e) or "syntax error"
                 out = b"".join(done(0x10, r) if isinstance(r, int) else result_set(*r) for r in batch.results)

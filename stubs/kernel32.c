@@ -100,13 +100,13 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
     return (int)vn;
 }
 
-/* Sets key to val in section, adding what is missing; an empty key removes the whole section. */
+/* Sets key to val in section, adding what is missing; a null key removes the whole section. */
 int WritePrivateProfileString(const char *section, const char *key, const char *val, const char *path)
 {
     char *buf = load(path), *ls = buf, *le;
     const char *v;
     size_t n;
-    int in = 0, done = 0, drop = !key || !*key, kind;
+    int in = 0, done = 0, drop = !key, kind;
     FILE *f = fopen(path, "wb");
     if (!f)
     {

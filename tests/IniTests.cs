@@ -27,6 +27,8 @@ namespace BrabeRen.Tests
             ini.SetValue("Database", "Nota", "linia 1\nlinia 2\tcoloana");
 
             Assert.Equal("linia 1\nlinia 2\tcoloana", ini.GetValue("Database", "Nota", "implicit"));
+            ini.SetValue("Database", "Folder", @"C:\noi\tva\");
+            Assert.Equal(@"C:\noi\tva\", ini.GetValue("Database", "Folder", "implicit"));
             Assert.Equal("implicit", ini.GetValue("Database", "Lipsa", "implicit"));
         }
 

@@ -107,6 +107,7 @@ namespace BrabeRen.Tests
             Assert.Equal(0, AtVat(9, "department_id <> 1"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM TProduct WHERE id = 1 AND priceWithoutVat = 2.2752 AND priceVat = 2.48 - 2.2752"));
             Assert.Equal(2, Count("SELECT COUNT(*) FROM TPriceChange c JOIN TPriceChangeDoc d ON d.id = c.priceChangeDoc_id WHERE d.description = 'Schimbare cota TVA 9%' AND c.newPriceWithoutVat = ROUND(c.oldPriceWithVat / 1.09, 4)"));
+            Assert.Equal(2, Count("SELECT number FROM TPriceChangeDoc WHERE description = 'Schimbare cota TVA 9%'"));
         }
 
         [Fact]
@@ -138,6 +139,7 @@ namespace BrabeRen.Tests
             Assert.Equal(0, AtVat(9, "department_id <> 1"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM TProduct WHERE id = 3 AND priceWithoutVat = 4 AND priceVat = 0.96"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM TPriceChange c JOIN TPriceChangeDoc d ON d.id = c.priceChangeDoc_id WHERE d.description = 'Schimbare cota TVA 24%'"));
+            Assert.Equal(4, Count("SELECT number FROM TPriceChangeDoc WHERE description = 'Schimbare cota TVA 24%'"));
         }
 
         [Fact]

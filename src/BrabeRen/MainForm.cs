@@ -300,7 +300,7 @@ DECLARE @data DATETIME ,@prcid INT
 SET @data = GETDATE()
 
 INSERT INTO TPriceChangeDoc ([number],[changeDate],[description],[receptionNote_id],[inputReport_id],[user_id])
-SELECT (SELECT MAX(NUMBER) FROM [TPriceChangeDoc]) AS [number]
+SELECT (SELECT COALESCE(MAX(NUMBER),0) + 1 FROM [TPriceChangeDoc]) AS [number]
       ,@data AS [changeDate]
       ,'Schimbare cota TVA 9%' as [description]
       ,null as [receptionNote_id]
@@ -338,7 +338,7 @@ DECLARE @data DATETIME ,@prcid INT
 SET @data = GETDATE()
 
 INSERT INTO TPriceChangeDoc ([number],[changeDate],[description],[receptionNote_id],[inputReport_id],[user_id])
-SELECT (SELECT MAX(NUMBER) FROM [TPriceChangeDoc]) AS [number]
+SELECT (SELECT COALESCE(MAX(NUMBER),0) + 1 FROM [TPriceChangeDoc]) AS [number]
       ,@data AS [changeDate]
       ,'Schimbare cota TVA 24%' as [description]
       ,null as [receptionNote_id]

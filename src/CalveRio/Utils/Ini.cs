@@ -29,7 +29,7 @@ namespace CalveRio.Utils
 
                 // Er objektet en tekststreng?
                 if (type == typeof(string))
-                    s = ((string)Value).Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
+                    s = ((string)Value).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
                 else
                     s = Value.ToString();
             }
@@ -38,7 +38,7 @@ namespace CalveRio.Utils
 
         public void RemoveSection(string sectionName)
         {
-            WritePrivateProfileString(sectionName, string.Empty, string.Empty, path);
+            WritePrivateProfileString(sectionName, null, null, path);
         }
 
         public string GetValue(string Section, string Key)
@@ -58,7 +58,7 @@ namespace CalveRio.Utils
         public string GetValue(string Section, string Key, string defaultString)
         {
             string ret = GetValue(Section, Key);
-            ret = ret.Replace("\\n", "\n").Replace("\\r", "\r").Replace("\\t", "\t");
+            ret = ret.Replace("\\\\", "\0").Replace("\\n", "\n").Replace("\\r", "\r").Replace("\\t", "\t").Replace("\0", "\\");
             if (String.IsNullOrEmpty(ret))
                 return defaultString;
             else

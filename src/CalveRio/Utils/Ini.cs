@@ -51,8 +51,7 @@ namespace CalveRio.Utils
         public bool KeyExists(string Section, string Key)
         {
             StringBuilder sb = new StringBuilder(65536);
-            int returnvalue = GetPrivateProfileString(Section, Key, "", sb, 65536, path);
-            return returnvalue != 0;
+            return GetPrivateProfileString(Section, Key, "", sb, 65536, path) != 0;
         }
 
         public string GetValue(string Section, string Key, string defaultString)
@@ -76,7 +75,7 @@ namespace CalveRio.Utils
                 return defaultBool;
         }
 
-        public decimal GetValue(string Section, string Key, decimal defaultDouble)
+        public decimal GetValue(string Section, string Key, decimal defaultDecimal)
         {
             string ret = GetValue(Section, Key);
 
@@ -84,7 +83,7 @@ namespace CalveRio.Utils
             if (Decimal.TryParse(ret, out returnValue))
                 return returnValue;
             else
-                return defaultDouble;
+                return defaultDecimal;
         }
 
         public double GetValue(string Section, string Key, double defaultDouble)
@@ -128,7 +127,7 @@ namespace CalveRio.Utils
             else
                 return defaultshort;
         }
-        public byte GetValue(string Section, string Key, byte defaultInt)
+        public byte GetValue(string Section, string Key, byte defaultByte)
         {
             string ret = GetValue(Section, Key);
             byte returnValue;
@@ -136,7 +135,7 @@ namespace CalveRio.Utils
             if (Byte.TryParse(ret, out returnValue))
                 return returnValue;
             else
-                return defaultInt;
+                return defaultByte;
         }
     }
 }

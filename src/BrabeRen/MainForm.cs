@@ -255,7 +255,7 @@ SELECT @dbVer AS dbVer";
 
         private string GetCommand148()
         {
-            string script = @"
+            return @"
 DECLARE @vatId smallint
 IF (NOT EXISTS(SELECT 1 FROM TVat WHERE vatValue=9.00))
 BEGIN
@@ -276,12 +276,11 @@ priceVat  =  priceWithVat - ROUND(priceWithVat / 1.09,4),
 vat_id = @vatId
 WHERE department_id = @depid
 ;";
-            return script;
         }
 
         private string GetComand153()
         {
-            string script = @"
+            return @"
 DECLARE @vatId smallint
 IF (NOT EXISTS(SELECT 1 FROM TVat WHERE vatValue=9.00))
 BEGIN
@@ -323,12 +322,11 @@ priceVat  =  priceWithVat - ROUND(priceWithVat / 1.09,4),
 vat_id = @vatId
 WHERE department_id = @depid
 ";
-            return script;
         }
 
         private string GetComandR153()
         {
-            string script = @"
+            return @"
 DECLARE @vatId smallint, @vatId24 smallint
 SELECT @vatId = id FROM TVat WHERE vatValue=9.00
 SELECT @vatId24 = id FROM TVat WHERE vatValue=24.00
@@ -361,7 +359,6 @@ priceVat  =  priceWithVat - ROUND(priceWithVat / 1.24,4),
 vat_id = @vatId24
 WHERE department_id <> @depid AND vat_id = @vatId
 ";
-            return script;
         }
     }
 }
